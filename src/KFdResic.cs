@@ -69,12 +69,15 @@ namespace KFdResicBD
         
         /// <summary>
         /// Stores the endpoint arguments for later reconnects and opens a new channel. The old
-        /// channel in com is replaced without being closed here.
+        /// channel in com is aborted before it is replaced.
         /// </summary>
         public void Set_Appserver(string valueA,string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
 
             com = new ServiceWrapper<IKFdResicWCF>(valueA,valueB).Channel;
         }
@@ -84,8 +87,8 @@ namespace KFdResicBD
         #region IAppServer Members
 
         /// <summary>
-        /// Forwards to the service. On a communication error it reconnects, logs in again and
-        /// retries once. A failure in the retry is not caught by this method's handlers.
+        /// Forwards to the service. On a channel that had already faulted it reconnects, logs in
+        /// again and retries once. A failure in the retry is not caught by this method's handlers.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -112,13 +115,12 @@ namespace KFdResicBD
                 // type is dropped.
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationObjectFaultedException)
             {
-                // FaultException derives from CommunicationException, so it is caught above and
-                // only transport-level failures reach this reconnect path.
+                // Only a channel that had already faulted reconnects and retries: the Delta was
+                // never sent on it. A connection that drops during the call may have applied it, so
+                // that failure reaches the final catch and is not sent twice.
                 InicializaServer();
-                // The retry sends the same Delta again. If the first attempt reached the server
-                // before the connection dropped, the updates can be applied twice.
                 ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (ret == null)
                 {
@@ -405,13 +407,9 @@ namespace KFdResicBD
             }
             catch (System.TimeoutException Timeex)
             {
-                // A timeout does not throw. It returns 0 with the timeout text in p_txtError.
-                // Because InicializaServer treats 0 as success, a timed-out relogin lets the retry
-                // go ahead.
-                p_data_out = 0;
-                p_txtError = Timeex.Message;
-                return 0;
-
+                // A timeout throws like the other members', so neither the caller nor
+                // InicializaServer takes a timed-out login for success.
+                throw new System.Runtime.InteropServices.COMException(Timeex.GetType().FullName + "  " + this.Message);
             }
             catch (Exception ex)
             {
@@ -660,7 +658,7 @@ namespace KFdResicBD
         }
         /// <summary>
         /// A faulted channel cannot be closed gracefully, and Close would throw, so it is aborted
-        /// instead. Close can still throw on a timeout or a communication error.
+        /// instead. When Close fails on a timeout or a communication error, the channel is aborted.
         /// </summary>
         public void Dispose()
         {
@@ -672,7 +670,18 @@ namespace KFdResicBD
                     channel.Abort();
                     return;
                 }
-                channel.Close();
+                try
+                {
+                    channel.Close();
+                }
+                catch (System.ServiceModel.CommunicationException)
+                {
+                    channel.Abort();
+                }
+                catch (System.TimeoutException)
+                {
+                    channel.Abort();
+                }
             }
         }
 

@@ -237,13 +237,19 @@ namespace KFdResicBD.Tests
             string address = "127.0.0.1:" + ServerFixture.FreePort();
             ServiceHost host = AppServer.Program.Start(address, "KFdResic", TextWriter.Synchronized(server.Log));
             using (KFdResic dropped = new KFdResic())
+            using (KFdResic relogin = new KFdResic())
             {
                 dropped.Set_Appserver(address, "KFdResic");
+                relogin.Set_Appserver(address, "KFdResic");
                 object dataOut;
                 string error;
                 dropped.ProgramLogin(new object[] { "usuario" }, out dataOut, out error);
+                relogin.ProgramLogin(new object[] { "usuario" }, out dataOut, out error);
                 host.Abort();
                 COMException ex = Assert.Throws<COMException>(() => dropped.BuscarFechaServidor());
+                Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+                // A login that times out is a failure, not the success code 0.
+                ex = Assert.Throws<COMException>(() => relogin.ProgramLogin(new object[] { "usuario" }, out dataOut, out error));
                 Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
             }
         }
