@@ -41,7 +41,7 @@ namespace KFdResicBD
         /// The endpoint arguments from the last Set_Appserver call. InicializaServer reuses them to
         /// rebuild the channel.
         /// </summary>
-        string g_valueA,g_valueB;
+        string g_server,g_service;
 
         public KFdResic()
         {
@@ -57,7 +57,7 @@ namespace KFdResicBD
         private void InicializaServer()
         {
             // Runs first because ProgramLogin below sends on whatever channel com holds.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
 
             // A nonzero login result ends the retry with the server's error text. If this login
             // itself throws, that exception leaves the caller's catch block unwrapped.
@@ -71,15 +71,15 @@ namespace KFdResicBD
         /// Stores the endpoint arguments for later reconnects and opens a new channel. The old
         /// channel in com is aborted before it is replaced.
         /// </summary>
-        public void Set_Appserver(string valueA,string valueB)
+        public void Set_Appserver(string server,string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
 
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
 
-            com = new ServiceWrapper<IKFdResicWCF>(valueA,valueB).Channel;
+            com = new ServiceWrapper<IKFdResicWCF>(server,service).Channel;
         }
 
 
