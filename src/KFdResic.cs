@@ -216,20 +216,20 @@ namespace KFdResicBD
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] code;
+            object[] objData;
             if (Data is System.DBNull)
             {
-                code = new object[1];
-                code[0] = "";
+                objData = new object[1];
+                objData[0] = "";
             }
             else
             {
-                code = (object[])Data;
+                objData = (object[])Data;
             }
 
             try
             {
-                return (com.AS_DataRequest(ProviderName, code));
+                return (com.AS_DataRequest(ProviderName, objData));
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -238,7 +238,7 @@ namespace KFdResicBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return (com.AS_DataRequest(ProviderName, code));
+                return (com.AS_DataRequest(ProviderName, objData));
             }
             catch (System.TimeoutException Timeex)
             {
