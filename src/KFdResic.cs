@@ -366,7 +366,7 @@ namespace KFdResicBD
 
         #endregion
 
-        #region IDcomMapCasBD Members
+        #region IKFdResic Members
 
         /// <summary>
         /// Logs in on the current channel. The input is stored before the call, so InicializaServer
