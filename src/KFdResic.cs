@@ -443,7 +443,7 @@ namespace KFdResicBD
             {
                 int ret = com.Generic(pIN, out _data_out);
 
-                pDataOUT = (object)_data_out;
+                pDataOUT = _data_out;
 
                 return (ret);
             }
@@ -533,7 +533,7 @@ namespace KFdResicBD
                 object[] aData = (object[])pArrPrograma;
                 object[] _data_out;
                 com.BuscarPathProgramaArreglo(aData, pStParams,pStTipUsua,pStCodUsua, out _data_out);
-                pDataOUT = (object)_data_out;
+                pDataOUT = _data_out;
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -562,8 +562,7 @@ namespace KFdResicBD
             try
             {
                 object[] aData = (object[])pDataIN;
-                int ret=com.GenerarRMT(aData);
-                return ret;
+                return com.GenerarRMT(aData);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -622,7 +621,7 @@ namespace KFdResicBD
                 object[] _data_out;
 
                 int ret = com.EjecutarSQL(aData, out _data_out, out pStError);
-                pDataOUT = (object)_data_out;
+                pDataOUT = _data_out;
                 return (ret);
 
             }
